@@ -204,7 +204,7 @@ namespace export_PLY
                         Settings.GetBool("ExportNormals", true),
                         Settings.GetBool("ExportColors", true),
                         Settings.GetBool("ExportMaterial", true),
-                        Settings.GetBool("DoNotShowDialog", true));
+                        Settings.GetBool("DoNotShowDialog", false));
 
                     // A zero handle falls back to the main window so the dialog always has an
                     // owner.
@@ -221,7 +221,7 @@ namespace export_PLY
                             // below overwrite it, so it must run first. The notice appears only
                             // when the flag actually changes, and never on the Options button
                             // path.
-                            if (Settings.GetBool("DoNotShowDialog", true) != (dlg.CheckShowDialog.Checked ?? false))
+                            if (Settings.GetBool("DoNotShowDialog", false) != (dlg.CheckShowDialog.Checked ?? false))
                             {
                                 // The user just changed the "Don't show this dialog" setting. Let them know how to change that setting back.
                                 ExportPlyDisableDialogDialog disableDialog = new ExportPlyDisableDialogDialog();
