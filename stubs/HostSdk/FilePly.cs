@@ -40,8 +40,11 @@ namespace Rhino.FileIO
                     var row = new List<object>();
                     row.AddRange(options.ExportDoubles ? new object[] { v.X, v.Y, v.Z } : new object[] { (float)v.X, (float)v.Y, (float)v.Z });
                     if (options.ExportNormals) row.AddRange(new object[] { mesh.Normals[i].X, mesh.Normals[i].Y, mesh.Normals[i].Z });
-                    var color = mesh.VertexColors.Count > 0 ? mesh.VertexColors[i] : o.MaterialColor;
-                    if (options.ExportColors) row.AddRange(new object[] { color.R, color.G, color.B });
+                    if (options.ExportColors)
+                    {
+                        var color = mesh.VertexColors.Count > 0 ? mesh.VertexColors[i] : o.MaterialColor;
+                        row.AddRange(new object[] { color.R, color.G, color.B });
+                    }
                     rows.Add(row.ToArray());
                 }
             }

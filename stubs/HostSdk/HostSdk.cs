@@ -132,8 +132,7 @@ namespace Rhino.FileIO
 
     public class FilePlyWriteOptions
     {
-        public FilePlyWriteOptions(FileWriteOptions options) { WriteOptions = options; }
-        public FileWriteOptions WriteOptions { get; }
+        public FilePlyWriteOptions(FileWriteOptions options) { }
         public bool ExportDoubles { get; set; }
         public bool ExportASCII { get; set; }
         public bool ExportNormals { get; set; }
