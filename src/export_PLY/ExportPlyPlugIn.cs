@@ -107,8 +107,7 @@ namespace export_PLY
             optionsPly.ExportColors  = Settings.GetBool("ExportColors", false);
             optionsPly.ExportMaterial = Settings.GetBool("ExportMaterial", true);
 
-            var result = FilePly.Write(filename, doc, optionsPly);
-            return result;
+            return FilePly.Write(filename, doc, optionsPly);
         }
 
         /// <summary>
