@@ -274,13 +274,13 @@ namespace export_PLY
                 {
                     Close(Rhino.Commands.Result.Success);
                 };
-                TableLayout okayButton = new TableLayout();
-                okayButton.Padding = new Eto.Drawing.Padding(0, 10, 0, 0);
-                okayButton.Width = 50;
-                okayButton.Rows.Add(new TableRow(null, null, DefaultButton));
+                TableLayout okayButtonLayout = new TableLayout();
+                okayButtonLayout.Padding = new Eto.Drawing.Padding(0, 10, 0, 0);
+                okayButtonLayout.Width = 50;
+                okayButtonLayout.Rows.Add(new TableRow(null, null, DefaultButton));
 
                 // The two null rows are spacers between the message and the OK button.
-                TableLayout m_labelPanel = new TableLayout
+                TableLayout labelPanel = new TableLayout
                 {
                     Padding = new Eto.Drawing.Padding(10),
                     Rows =
@@ -288,12 +288,12 @@ namespace export_PLY
                         new TableRow (new Label { Text = LocalizeString("The Export PLY options dialog has been turned off.\nTo edit Export PLY options use the Options button on the Export dialog.", 14) }),
                         null, // spacer
                         null,  // spacer
-                        okayButton
+                        okayButtonLayout
                     }
                 };
 
 
-                Content = m_labelPanel;
+                Content = labelPanel;
 
                 this.UseRhinoStyle();
             }
@@ -442,7 +442,7 @@ namespace export_PLY
             /// </summary>
             static internal TableLayout MakePanel(bool first, params TableRow[] rows)
             {
-                TableLayout x = new TableLayout
+                TableLayout panel = new TableLayout
                 {
                     Spacing = new Size(0, RowSpacing),
                     Padding = new Padding(0, first ? 0 : GroupGap, 0, 0)
@@ -450,10 +450,10 @@ namespace export_PLY
 
                 foreach (var r in rows)
                 {
-                    x.Rows.Add(r);
+                    panel.Rows.Add(r);
                 }
 
-                return x;
+                return panel;
             }
         }
     }
