@@ -220,7 +220,7 @@ namespace export_PLY
                             // below overwrite it, so it must run first. The notice appears only
                             // when the flag actually changes, and never on the Options button
                             // path.
-                            if (Settings.GetBool("DoNotShowDialog", false) != (dlg.CheckShowDialog.Checked ?? false))
+                            if (Settings.GetBool("DoNotShowDialog", false) != (dlg.CheckDoNotShowDialog.Checked ?? false))
                             {
                                 // The user just changed the "Don't show this dialog" setting. Let them know how to change that setting back.
                                 ExportPlyDisableDialogDialog disableDialog = new ExportPlyDisableDialogDialog();
@@ -234,7 +234,7 @@ namespace export_PLY
                         Settings.SetBool("ExportNormals", (dlg.CheckNormals.Checked ?? false));
                         Settings.SetBool("ExportColors", (dlg.CheckColors.Checked ?? false));
                         Settings.SetBool("ExportMaterial", (dlg.CheckMaterial.Checked ?? false));
-                        Settings.SetBool("DoNotShowDialog", (dlg.CheckShowDialog.Checked ?? false));
+                        Settings.SetBool("DoNotShowDialog", (dlg.CheckDoNotShowDialog.Checked ?? false));
                     }
                 }
             }
@@ -309,7 +309,7 @@ namespace export_PLY
             private const int GroupGap = 12;
             private const int RowSpacing = 5;
             public readonly RadioButtonList RadioAscii;
-            public readonly CheckBox CheckDoubles, CheckNormals, CheckColors, CheckMaterial, CheckShowDialog;
+            public readonly CheckBox CheckDoubles, CheckNormals, CheckColors, CheckMaterial, CheckDoNotShowDialog;
 
             /// <summary>
             /// ASCII forces doubles off and disabled. Binary only re-enables the box and leaves it
@@ -328,7 +328,7 @@ namespace export_PLY
                 }
             }
 
-            public ExportPlyDialog(bool bAscii, bool bDoubles, bool bNormals, bool bColors, bool bMaterials, bool bShowDialog)
+            public ExportPlyDialog(bool bAscii, bool bDoubles, bool bNormals, bool bColors, bool bMaterials, bool bDoNotShowDialog)
             {
                 Title = LocalizeString("PLY Export Options", 7);
                 Resizable = true;
@@ -358,8 +358,8 @@ namespace export_PLY
                 CheckMaterial = new CheckBox { Text = LocalizeString("Export object material", 20) };
                 CheckMaterial.Checked = bMaterials;
 
-                CheckShowDialog = new CheckBox { Text = LocalizeString("Always use these settings and don't show this dialog again", 11) };
-                CheckShowDialog.Checked = bShowDialog;
+                CheckDoNotShowDialog = new CheckBox { Text = LocalizeString("Always use these settings and don't show this dialog again", 11) };
+                CheckDoNotShowDialog.Checked = bDoNotShowDialog;
 
                 var labelPanel = new TableLayout // Top
                 {
@@ -368,7 +368,7 @@ namespace export_PLY
                     {
                         MakePanel(true, new TableRow(new Label { Text = LocalizeString("Output type", 15) }), new TableRow(RadioAscii)),
                         MakePanel(false, CheckDoubles, CheckNormals, CheckColors, CheckMaterial),
-                        MakePanel(false, CheckShowDialog)
+                        MakePanel(false, CheckDoNotShowDialog)
                     }
                 };
 
