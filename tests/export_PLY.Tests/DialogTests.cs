@@ -25,7 +25,7 @@ namespace export_PLY.Tests
         static int Shown(string output) => Regex.Matches(output, "== PLY Export Options ==").Count;
 
         [Fact]
-        public void J4_DialogChoicesAreSavedAndWritten()
+        public void DialogChoicesAreSavedAndWritten()
         {
             var (result, output, file) = Export($"Binary\n{Doubles}\n\n");
             Assert.Equal(WriteFileResult.Success, result);
@@ -55,7 +55,7 @@ namespace export_PLY.Tests
         }
 
         [Fact]
-        public void J5_DontShowAgainNoticesOnceThenWritesWithoutDialog()
+        public void DontShowAgainNoticesOnceThenWritesWithoutDialog()
         {
             var (result, output, _) = Export($"Binary\n{DontShow}\n\n\n");
             Assert.Equal(WriteFileResult.Success, result);
@@ -66,7 +66,7 @@ namespace export_PLY.Tests
         }
 
         [Fact]
-        public void J6_OptionsButtonShowsTurnedOffDialogAndSavesWithoutNotice()
+        public void OptionsButtonShowsTurnedOffDialogAndSavesWithoutNotice()
         {
             plugIn.Settings.SetBool("DoNotShowDialog", true);
             var output = Host.Run("Binary\n\n", () => plugIn.PressOptionsButton(0));
@@ -77,7 +77,7 @@ namespace export_PLY.Tests
         }
 
         [Fact]
-        public void J7_HelpShowsTheTopicAndKeepsTheDialogOpen()
+        public void HelpShowsTheTopicAndKeepsTheDialogOpen()
         {
             var (result, output, _) = Export("Help\nEsc\n");
             Assert.Contains("fileio/polygon_file_format_ply_import_export.htm", output);
@@ -85,7 +85,7 @@ namespace export_PLY.Tests
         }
 
         [Fact]
-        public void J8_ResetMessageBoxesShowsTheDialogAgain()
+        public void ResetMessageBoxesShowsTheDialogAgain()
         {
             plugIn.Settings.SetBool("DoNotShowDialog", true);
             PlugIn.ResetAllMessageBoxes();

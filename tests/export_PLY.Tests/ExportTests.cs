@@ -10,7 +10,7 @@ namespace export_PLY.Tests
     public class ExportTests
     {
         [Fact]
-        public void J1_HostLoadsThePlugInAndItsFileType()
+        public void HostLoadsThePlugInAndItsFileType()
         {
             var plugIn = Host.Load();
             Assert.Same(ExportPlyPlugIn.Instance, plugIn);
@@ -18,7 +18,7 @@ namespace export_PLY.Tests
         }
 
         [Fact]
-        public void J9_BuildConstantsAgreeAndVersionThePlugIn()
+        public void BuildConstantsAgreeAndVersionThePlugIn()
         {
             var version = Version.Parse(RhinoBuildConstants.VERSION_STRING);
             Assert.Equal(version, Host.Load().Version);
@@ -31,7 +31,7 @@ namespace export_PLY.Tests
         }
 
         [Fact]
-        public void J2_HeadlessExportWritesTheDefaultsWithoutAsking()
+        public void HeadlessExportWritesTheDefaultsWithoutAsking()
         {
             var file = Host.TempFile();
             var output = Host.Run("", () => Assert.Equal(WriteFileResult.Success, Host.Load().Export(file, Host.Doc(true), new FileWriteOptions())));
@@ -47,7 +47,7 @@ namespace export_PLY.Tests
         }
 
         [Fact]
-        public void J3_ScriptedExportTakesCommandLineOptionsAndKeepsThem()
+        public void ScriptedExportTakesCommandLineOptionsAndKeepsThem()
         {
             var plugIn = Host.Load();
             var doc = Host.Doc(false);
